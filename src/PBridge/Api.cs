@@ -155,6 +155,7 @@ namespace BelsaRel.PBridge
 
                 // Open the Evo document
                 Document = new Document(filePath);
+                CreateNewPage();
 
                 DocumentIsSaved = true;
             }
@@ -653,6 +654,7 @@ namespace BelsaRel.PBridge
         /// <param name="element"></param>
         private AddElementResult AddPageContent(PageElement element)
         {
+            DocumentIsSaved = false;
             AddElementResult result = CurrentPage.AddElement(element);
             CurrentPage = result.EndPdfPage;
             EndOfContent = result.EndPageBounds.Bottom;
