@@ -5,6 +5,8 @@ using PdfSharpCore.Pdf.IO;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using System.Text;
 
 namespace EvoPdf
 {
@@ -35,6 +37,7 @@ namespace EvoPdf
         {
             PdfDocument = pdfDocument;
             ViewerPreferences = new ViewerPreferences(pdfDocument);
+            DocumentInformation = new DocumentInfo(pdfDocument.Info);
         }
 
         internal PdfDocument PdfDocument { get; }
@@ -53,7 +56,7 @@ namespace EvoPdf
 
         public ViewerPreferences ViewerPreferences { get; }
 
-        public PdfDocumentInformation DocumentInformation => PdfDocument.Info;
+        public DocumentInfo DocumentInformation { get; }
 
         /// <summary>
         /// Passwords and permissions, written when the document is saved with a password
@@ -117,6 +120,7 @@ namespace EvoPdf
             // PDF permissions are enforced through encryption, which needs a password
             if (!string.IsNullOrEmpty(Security.OwnerPassword) || !string.IsNullOrEmpty(Security.UserPassword))
             {
+                DocumentInformation.SetText("/Creator", "Evo PDF stand-in (PdfSharpCore)");
                 PdfDocument.SecuritySettings.OwnerPassword = Security.OwnerPassword;
                 PdfDocument.SecuritySettings.UserPassword = Security.UserPassword;
                 PdfDocument.SecuritySettings.PermitPrint = Security.CanPrint;
@@ -171,6 +175,36 @@ namespace EvoPdf
         public ViewerPageMode PageMode
         {
             set => _pdfDocument.PageMode = Enum.Parse<PdfPageMode>(value.ToString());
+        }
+    }
+
+    /// <summary>
+    /// The document's metadata
+    /// </summary>
+    public class DocumentInfo
+    {
+        private readonly PdfDocumentInformation _information;
+
+        internal DocumentInfo(PdfDocumentInformation information)
+        {
+            _information = information;
+        }
+
+        public string Author { set => SetText("/Author", value); }
+        public string Keywords { set => SetText("/Keywords", value); }
+        public string Subject { set => SetText("/Subject", value); }
+        public string Title { set => SetText("/Title", value); }
+
+        /// <summary>
+        /// Set a UTF-16 text with its byte-order mark written as part of the string: PdfSharpCore's own
+        /// Unicode strings leave the mark out of the encryption, and are garbled in an encrypted document
+        /// </summary>
+        internal void SetText(string key, string value)
+        {
+            if (value == null)
+                return;
+            byte[] bytes = Encoding.BigEndianUnicode.GetPreamble().Concat(Encoding.BigEndianUnicode.GetBytes(value)).ToArray();
+            _information.Elements[key] = new PdfString(Encoding.Latin1.GetString(bytes), PdfStringEncoding.RawEncoding);
         }
     }
 
