@@ -130,8 +130,7 @@ namespace BelsaRel.PBridge.Tests
         {
             Assert.Equal("+ READY", _bridge.Send("1 App SetLicense 6"));
             Assert.Equal("1 OK", _bridge.Send("KEY123"));
-            Assert.Equal("2 OK", _bridge.Send("2 App SetMutex NoSuchMutex"));
-            Assert.True(_bridge.HasExited(10000));
+            Exit();
         }
 
         [Fact]
