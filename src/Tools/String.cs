@@ -21,7 +21,7 @@ namespace BelsaRel.Tools
             bool inQuotes = false;
             bool hasToken = false;      // Also true for an empty quoted token
 
-            foreach (char character in text ?? "")
+            foreach (char character in text)
             {
                 if (character == '"')
                 {

@@ -26,6 +26,7 @@ namespace EvoPdf
         {
             width = Math.Min(width, page.ContentWidth - x);
             float lineHeight = (float)font.GetHeight();
+            XSolidBrush brush = ToBrush(color);
             float top = y;
             XGraphics graphics = page.CreateGraphics();
             try
@@ -40,7 +41,7 @@ namespace EvoPdf
                         graphics = page.CreateGraphics();
                         top = y = 0;
                     }
-                    graphics.DrawString(line, font, ToBrush(color), page.Margins.Left + x, page.Margins.Top + y, XStringFormats.TopLeft);
+                    graphics.DrawString(line, font, brush, page.Margins.Left + x, page.Margins.Top + y, XStringFormats.TopLeft);
                     y += lineHeight;
                 }
             }
