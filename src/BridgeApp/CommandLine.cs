@@ -180,7 +180,7 @@ namespace BelsaRel.BridgeApp
 
           if (MandatoryTokensSet)
           {
-            // parse the command and its parameters if we're done with the mandatory tken
+            // parse the command and its parameters if we're done with the mandatory token
             var parameters = Content.Substring(wordStart);
             ParseParameters(parameters);
           }

@@ -15,10 +15,10 @@ namespace BelsaRel.Tools
         /// <returns></returns>
         public static bool ToBool(string value)
         {
-            string trimmedValue = value.ToLower();
-            if (trimmedValue == "true" || trimmedValue == "yes")
+            string lowerCaseValue = value.ToLower();
+            if (lowerCaseValue == "true" || lowerCaseValue == "yes")
                 return true;
-            else if (trimmedValue == "false" || trimmedValue == "no")
+            else if (lowerCaseValue == "false" || lowerCaseValue == "no")
                 return false;
             else
                 throw new ArgumentException(string.Format("{0} is not true/false or yes/no", value));

@@ -33,10 +33,10 @@ namespace BelsaRel.Tools
         /// <returns></returns>
         public static string CreateAsciiSha1Hash(string hashSource)
         {
-            using (SHA1 subject = SHA1.Create())
+            using (SHA1 sha1 = SHA1.Create())
             {
                 byte[] bytes = Encoding.ASCII.GetBytes(hashSource);
-                byte[] hashBytes = subject.ComputeHash(bytes);
+                byte[] hashBytes = sha1.ComputeHash(bytes);
                 return Encryption.ToHexString(hashBytes);
             }
         }
@@ -52,10 +52,10 @@ namespace BelsaRel.Tools
                 return null;
 
             // Create the MD5 hash
-            using (MD5 subject = MD5.Create())
+            using (MD5 md5 = MD5.Create())
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(hashSource);
-                byte[] hashBytes = subject.ComputeHash(bytes);
+                byte[] hashBytes = md5.ComputeHash(bytes);
                 return Encryption.ToHexString(hashBytes);
             }
         }

@@ -45,7 +45,7 @@ namespace BelsaRel.Tools
         /// </summary>
         /// <param name="filePath"></param>
         /// <param name="acceptableExtensions"></param>
-        public static void ThrowIfWrongExtenstion(string filePath, params string[] acceptableExtensions)
+        public static void ThrowIfWrongExtension(string filePath, params string[] acceptableExtensions)
         {
             ThrowIfPathMissing(filePath);
             if (!HasExtension(filePath, acceptableExtensions))

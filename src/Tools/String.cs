@@ -53,7 +53,7 @@ namespace BelsaRel.Tools
         /// </summary>
         /// <param name="items"></param>
         /// <param name="action"></param>
-        public static void ProcessMutliple(IEnumerable<string> items, Action<string> action)
+        public static void ProcessMultiple(IEnumerable<string> items, Action<string> action)
         {
             bool successful = true;
             string errorMessage = "";
