@@ -233,7 +233,7 @@ namespace BelsaRel.BridgeApp
       Respond(Response.Ready);
 
       // process each option
-      Tools.String.ProcessMultiple(ReadLines(lineCount), (SetOption));
+      Tools.String.ProcessMultiple(ReadLines(lineCount), SetOption);
 
       Respond(Response.OK);
 

@@ -160,7 +160,7 @@ namespace BelsaRel.BridgeApp
         bool isWhiteSpace = char.IsWhiteSpace(Content[characterIndex]);
         bool isEndOfString = characterIndex == Content.Length - 1;
 
-        if ((isWhiteSpace | isEndOfString) && wordStart >= 0)
+        if ((isWhiteSpace || isEndOfString) && wordStart >= 0)
         {
           // whitespace or end of string: just met a word
           int charsInWord = isEndOfString ? characterIndex - wordStart + 1 : characterIndex - wordStart;
